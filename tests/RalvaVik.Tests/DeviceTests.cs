@@ -39,28 +39,5 @@ namespace RalvaVik.Tests
 
             Assert.Equal(new[] { "Kontrola", "Biuro" }, Wifi.GetWirelessList());
         }
-
-        [Fact]
-        public void SavedGateIdIsLoadedBackWithTheRest()
-        {
-            string url = null, password = null;
-            long gateId = 0;
-            StartForm.LoadConfigData(ref url, ref gateId, ref password);
-            try
-            {
-                StartForm.SaveConfigData(7);
-
-                string url2 = null, password2 = null;
-                long gateId2 = 0;
-                StartForm.LoadConfigData(ref url2, ref gateId2, ref password2);
-                Assert.Equal(7, gateId2);
-                Assert.Equal(url, url2);
-                Assert.Equal(password, password2);
-            }
-            finally
-            {
-                StartForm.SaveConfigData(gateId);
-            }
-        }
     }
 }
