@@ -214,8 +214,8 @@ namespace RalvaVik
                 m_Log.Error(e);
                 resultColor = defaultColor;
                 // Retry re-enables only the Wi-Fi and reloads the config, then calls again
-                // recursively. The recursive call's result is discarded, so this call still
-                // returns defaultColor. Each Retry that fails again adds one stack level.
+                // recursively and returns that call's colour. Each Retry that fails again adds
+                // one stack level.
                 var close = CloseWarrning();
                 if (!close)
                 {
@@ -224,7 +224,7 @@ namespace RalvaVik
                     long gateId = -1;
                     var adminPassword = string.Empty;
                     StartForm.LoadConfigData(ref urlMask, ref gateId, ref adminPassword);
-                    GetColorInfo(status, defaultColor);
+                    resultColor = GetColorInfo(status, defaultColor);
                 }
                 else
                     Close();

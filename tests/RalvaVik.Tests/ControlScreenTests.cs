@@ -18,12 +18,18 @@ namespace RalvaVik.Tests
     {
         private static readonly string Url = StartService();
 
-        private static string StartService()
+        private static int FreePort()
         {
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
             var port = ((IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
+            return port;
+        }
+
+        private static string StartService()
+        {
+            var port = FreePort();
             new TicketControlServer.TicketService().Start(port);
             return "http://127.0.0.1:" + port;
         }
@@ -33,9 +39,9 @@ namespace RalvaVik.Tests
             return (T)form.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(form);
         }
 
-        private static void Call(object form, string method, params object[] args)
+        private static object Call(object form, string method, params object[] args)
         {
-            form.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, args);
+            return form.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, args);
         }
 
         private static void Scan(BaseControlForm form, string input)
@@ -140,6 +146,29 @@ namespace RalvaVik.Tests
             finally
             {
                 StartForm.SaveConfigData(savedGateId);
+            }
+        }
+
+        [Fact]
+        public void RetriedColourCallGivesTheServiceColour()
+        {
+            using (var form = new BaseControlForm(Url, 1, new StartForm()))
+            {
+                form.Url = "http://127.0.0.1:" + FreePort();
+                // Answers the connection-problem dialog with Retry once the service is back.
+                var timer = new Timer { Interval = 100, Enabled = true };
+                timer.Tick += (sender, e) =>
+                {
+                    var dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f != form);
+                    if (dialog == null)
+                        return;
+                    timer.Enabled = false;
+                    form.Url = Url;
+                    dialog.DialogResult = DialogResult.Retry;
+                };
+                var color = (Color)Call(form, "GetColorInfo", TicketControlService.StatusEnum.ErrorTransaction, Color.Red);
+                timer.Dispose();
+                Assert.Equal(unchecked((int)0xFFD00000), color.ToArgb());
             }
         }
     }
