@@ -79,8 +79,8 @@ namespace RalvaVik
             // The placeholder at index 0 shifts service gates by one, hence index + 1 below.
             CbSelectGate.Items.Add( new Gate() );
 
-            // -1 is the placeholder's Id, so an unset gate selects it.
-            if ( Gate.Id == -1 ) CbSelectGate.SelectedIndex = 0;
+            // The placeholder stays selected for an unset gate (-1) and for one that is not listed.
+            CbSelectGate.SelectedIndex = 0;
 
             for ( int index = 0; index < gates.Length; ++index )
             {
@@ -160,6 +160,7 @@ namespace RalvaVik
             {
                 components.Dispose();
             }
+            if (disposing) m_Timer.Dispose();
             base.Dispose(disposing);
         }
 

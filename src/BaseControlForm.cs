@@ -488,25 +488,27 @@ namespace RalvaVik
             try
             {
                 m_Timer.Enabled = false;
-                var mainForm = new MainForm();
-                mainForm.Url = url;
-                // After Abort, Close is requested but the method continues, so BarcodeId is still
-                // read and checked.
-                if (mainForm.ShowDialog() == DialogResult.Abort)
-                    Close();
-
-                m_Log.Debug("ShowMainForm BarcodeId = '{0}'", mainForm.BarcodeId);
-                // This is set even when empty, which makes the partial-use menu item do nothing
-                // until the next scan.
-                m_Bid = mainForm.BarcodeId.Trim();
-                if(mainForm.BarcodeId.Length > 0)
+                using (var mainForm = new MainForm())
                 {
-                    var controlResult = m_TicketControl.CheckInput(mainForm.BarcodeId, Gate.Id);
-                    BarInput.Text = string.Empty;
-                    ShowInfoMessage(controlResult);
+                    mainForm.Url = url;
+                    // After Abort, Close is requested but the method continues, so BarcodeId is still
+                    // read and checked.
+                    if (mainForm.ShowDialog() == DialogResult.Abort)
+                        Close();
+
+                    m_Log.Debug("ShowMainForm BarcodeId = '{0}'", mainForm.BarcodeId);
+                    // This is set even when empty, which makes the partial-use menu item do nothing
+                    // until the next scan.
+                    m_Bid = mainForm.BarcodeId.Trim();
+                    if(mainForm.BarcodeId.Length > 0)
+                    {
+                        // Checked as a scan, so a failed call asks Retry/Cancel as well.
+                        BarInput.Text = mainForm.BarcodeId;
+                        CheckBarcode();
+                    }
+                    else
+                        ShowWelcomeMessage();
                 }
-                else
-                    ShowWelcomeMessage();
             }
             finally
             {
@@ -534,15 +536,34 @@ namespace RalvaVik
             {
 
                 m_Timer.Enabled = false;
-                var adminPanelForm = new AdminPanelForm(Gate, m_TicketControl);
-                if (adminPanelForm.ShowDialog() == DialogResult.Abort)
-                    Close();
+                using (var adminPanelForm = new AdminPanelForm(Gate, m_TicketControl))
+                {
+                    if (adminPanelForm.ShowDialog() == DialogResult.Abort)
+                        Close();
 
-                // The gate returned by the admin panel replaces the current one and is used by
-                // every later CheckInput.
-                Gate = adminPanelForm.Gate;
+                    // The gate returned by the admin panel replaces the current one and is used by
+                    // every later CheckInput.
+                    Gate = adminPanelForm.Gate;
+                }
                 GateNameMenuItem.Text = string.Format(Resources.GateNameMask, Gate.Name);
                 ShowWelcomeMessage();
+            }
+            catch (Exception e)
+            {
+                // The gate list could not be fetched.
+                m_Log.Error(e);
+                var close = CloseWarrning();
+                if (!close)
+                {
+                    Wifi.EnableOnlyWifi();
+                    var urlMask = string.Empty;
+                    long gateId = -1;
+                    var adminPassword = string.Empty;
+                    StartForm.LoadConfigData(ref urlMask, ref gateId, ref adminPassword);
+                    ShowAdminPanelForm();
+                }
+                else
+                    Close();
             }
             finally
             {

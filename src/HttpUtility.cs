@@ -48,10 +48,9 @@ namespace RalvaVik
 
                 if (nameValue.Length == 0) continue;
 
-                // Hashtable.Add throws on a repeated name, and names differing only in case
-                // collide after ToLower. A pair without '=' maps to an empty string, and text
-                // after a second '=' is dropped.
-                table.Add(nameValue[0].ToLower(), nameValue.Length > 1 ? HttpUtility.UrlDecode(nameValue[1]) : string.Empty);
+                // A repeated name, also one differing only in case, keeps its last value. A pair
+                // without '=' maps to an empty string, and text after a second '=' is dropped.
+                table[nameValue[0].ToLower()] = nameValue.Length > 1 ? HttpUtility.UrlDecode(nameValue[1]) : string.Empty;
             }
 
             return table;

@@ -90,9 +90,8 @@ namespace RalvaVik
                 }
                 catch (Exception)
                 {
-                    // Any exception ends the whole method silently, so later interfaces are not
-                    // tried.
-                    return;
+                    // A failing interface is skipped silently, and the next one is tried.
+                    continue;
                 }
 
             }

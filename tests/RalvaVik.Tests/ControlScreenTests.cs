@@ -110,12 +110,29 @@ namespace RalvaVik.Tests
             {
                 using (var form = new BaseControlForm(Url, 1, new StartForm()))
                 {
+                    // A gate that the service doesn't list leaves the placeholder selected.
+                    var unlisted = new Gate(new TicketControlService.Gate { Id = 99, Name = "Stara" });
+                    using (var panel = new AdminPanelForm(unlisted, Get<TicketControlService.TicketControl>(form, "m_TicketControl")))
+                    {
+                        Call(panel, "BtnSelectGate_Click", null, EventArgs.Empty);
+                        Assert.Equal(-1, panel.Gate.Id);
+                    }
+
+                    // The first try finds the service down and is answered with Retry.
+                    form.Url = "http://127.0.0.1:" + FreePort();
                     string[] listed = null;
                     var selected = -1;
+                    AdminPanelForm shown = null;
                     var timer = new Timer { Interval = 100, Enabled = true };
                     timer.Tick += (sender, e) =>
                     {
-                        var panel = Application.OpenForms.OfType<AdminPanelForm>().FirstOrDefault();
+                        var panel = shown = Application.OpenForms.OfType<AdminPanelForm>().FirstOrDefault();
+                        var dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => f != form);
+                        if (panel == null && dialog != null)
+                        {
+                            form.Url = Url;
+                            dialog.DialogResult = DialogResult.Retry;
+                        }
                         if (panel == null)
                             return;
                         timer.Enabled = false;
@@ -127,6 +144,7 @@ namespace RalvaVik.Tests
                     };
                     Call(form, "ShowAdminPanelForm");
                     timer.Dispose();
+                    Assert.False(Get<Timer>(shown, "m_Timer").Enabled);
 
                     Assert.Equal(new[] { Resources.GateNameNoSelect, "Bramka główna", "Bramka boczna", "Sala kameralna", "Wejście VIP" }, listed);
                     Assert.Equal(1, selected);
@@ -146,6 +164,36 @@ namespace RalvaVik.Tests
             finally
             {
                 StartForm.SaveConfigData(savedGateId);
+            }
+        }
+
+        [Fact]
+        public void BarcodeFromManualSearchIsCheckedAfterRetry()
+        {
+            using (var form = new BaseControlForm(Url, 1, new StartForm()))
+            {
+                form.Url = "http://127.0.0.1:" + FreePort();
+                var timer = new Timer { Interval = 100, Enabled = true };
+                timer.Tick += (sender, e) =>
+                {
+                    var open = Application.OpenForms.Cast<Form>().LastOrDefault(f => f != form);
+                    if (open is MainForm)
+                    {
+                        // What the page's default.aspx?bid=1004 gives; Mono's browser never gets there.
+                        typeof(MainForm).GetProperty("BarcodeId").SetValue(open, "1004");
+                        open.Close();
+                    }
+                    else if (open != null)
+                    {
+                        timer.Enabled = false;
+                        form.Url = Url;
+                        open.DialogResult = DialogResult.Retry;
+                    }
+                };
+                Call(form, "ShowMainForm", Url + "/TicketSearch.aspx");
+                timer.Dispose();
+                Assert.Equal("Bilet poprawny", Get<TextBox>(form, "MessageFirstLine").Text);
+                Assert.True(Get<MenuItem>(form, "PartialUsingTicketMenuItem").Enabled);
             }
         }
 

@@ -12,6 +12,9 @@ namespace RalvaVik.Tests
             var table = HttpUtility.GetUrlParams(new Uri("http://host/default.aspx?BID=12%2034&x"));
             Assert.Equal("12 34", table["bid"]);
             Assert.Equal(string.Empty, table["x"]);
+
+            table = HttpUtility.GetUrlParams(new Uri("http://host/default.aspx?bid=1&&Bid=2&&"));
+            Assert.Equal("2", table["bid"]);
         }
 
         [Fact]
