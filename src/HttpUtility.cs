@@ -221,10 +221,10 @@ namespace RalvaVik
         {
             m_Log.Trace("IntToHex(input = '{0}')", input);
 
-            // 48 is '0'. Values 10-15 map to lowercase 'a'-'f'.
+            // Values 10-15 map to lowercase 'a'-'f'.
             if (input <= 9)
             {
-                return (char)(input + 48);
+                return (char)(input + '0');
             }
             else 
                 return (char)((input - 10) + 'a');
@@ -325,9 +325,9 @@ namespace RalvaVik
         /// </summary>
         private static int HexToInt(char h)
         {
-            if (h >= '0' && h <= '9') return (h - 48);
-            if (h >= 'a' && h <= 'f') return (h - 97 + 10);
-            if (h >= 'A' && h <= 'F') return (h - 65 + 10);
+            if (h >= '0' && h <= '9') return (h - '0');
+            if (h >= 'a' && h <= 'f') return (h - 'a' + 10);
+            if (h >= 'A' && h <= 'F') return (h - 'A' + 10);
             return -1;
         }
 
