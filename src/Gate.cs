@@ -26,7 +26,7 @@ namespace RalvaVik
         public Gate()
             : this(-1,-1,Properties.Resources.GateNameNoSelect,false)
         {
-            m_Log.Trace("Gates()");
+            m_Log.Trace("Gate()");
         }
         /// <summary>
         /// A service gate with Id 0 or below is shown under the no-selection name. A null gate
@@ -39,7 +39,7 @@ namespace RalvaVik
        
         private Gate ( long id, long localizationId, string name, bool active)
         {
-            m_Log.Trace("Gates(id = {0}, localizationId = {1}, name = '{2}', active = {3})", id, localizationId, name, active);
+            m_Log.Trace("Gate(id = {0}, localizationId = {1}, name = '{2}', active = {3})", id, localizationId, name, active);
             Id = id;
             LocalizationId = localizationId;
             Name = name;
