@@ -50,7 +50,7 @@ namespace RalvaVik
 
             m_TicketControl = new TicketControl();
             m_LastConnect = DateTime.Now;
-            // przywrócony timeout wywołań
+            // timeout wywołań usługi
             m_TicketControl.Timeout = 30000;
 
             // etykiety
@@ -182,7 +182,7 @@ namespace RalvaVik
 
         private void GetColorsInfo()
         {
-            m_Log.Trace("ColorsInfo()");
+            m_Log.Trace("GetColorsInfo()");
             m_ErrorTransactionColor = GetColorInfo(StatusEnum.ErrorTransaction, Color.Red);
             m_ErrorCinemaColor = GetColorInfo(StatusEnum.ErrorCinema, Color.Blue);
             m_ErrorUsedTicketColor = GetColorInfo(StatusEnum.ErrorUsedTicket, Color.Olive);
@@ -356,7 +356,6 @@ namespace RalvaVik
         /// </summary>
         private void BarInput_KeyPress(object sender, KeyPressEventArgs e)
         {
-            m_Log.Trace("BarInput_KeyPress(sender, e)");
             if(e.KeyChar != '\r')
                 return;
             
@@ -427,7 +426,6 @@ namespace RalvaVik
             Message.Font = m_NormalFont;
             Message.TextAlign = HorizontalAlignment.Left;
             Message.ForeColor = Color.White;
-            Message.Font = m_NormalFont; 
             MessageFirstLine.TextAlign = HorizontalAlignment.Center;
             MessageFirstLine.ForeColor = Color.White;
             MessageFirstLine.Font = m_WelcomeFont;
@@ -484,7 +482,7 @@ namespace RalvaVik
 
         private void ShowMainForm(string url)
         {
-            m_Log.Trace("ShowMainForm(urlMask = '{0}')", url);
+            m_Log.Trace("ShowMainForm(url = '{0}')", url);
             try
             {
                 m_Timer.Enabled = false;
