@@ -166,10 +166,8 @@ namespace RalvaVik
         		// Stopped while working so a slow tick cannot overlap the next one.
         		m_Timer.Enabled = false;
         		
-		        {
-			        var dateTimeStr = System.DateTime.Now.ToString("HH:mm:ss yyyy.MM.dd");
-			        if (LblDateTime != null && LblDateTime.Text != dateTimeStr) LblDateTime.Text = dateTimeStr;	
-		        }
+		        var dateTimeStr = System.DateTime.Now.ToString("HH:mm:ss yyyy.MM.dd");
+		        if (LblDateTime != null && LblDateTime.Text != dateTimeStr) LblDateTime.Text = dateTimeStr;	
 		        
 		        // The page check runs at most once per m_FocusTimeout seconds (2), not every 100
 		        // ms tick.
@@ -200,15 +198,15 @@ namespace RalvaVik
         	string[] segments = webBrowser.Url.Segments;
         	var breakFlg = false;
         	var skipFlg = false;
-        	var canFocusFlg = true;
+        	var noAspxFlg = true;
 			for (var i = 0; i < segments.Length; i++) {
 				if (!segments[i].Trim().ToLower().EndsWith(".aspx")) continue;
-				canFocusFlg = false;
+				noAspxFlg = false;
 				breakFlg = segments[i].Trim().ToLower() == "default.aspx";
 				skipFlg =segments[i].Trim().ToLower() == "exitzone.aspx";
 				if (breakFlg || skipFlg) break;
 			}
-			if(breakFlg || canFocusFlg){
+			if(breakFlg || noAspxFlg){
 				DialogResult = DialogResult.None;
 				var parameters = HttpUtility.GetUrlParams(webBrowser.Url);
 				if(parameters.Contains("bid")) BarcodeId = parameters["bid"].ToString();
